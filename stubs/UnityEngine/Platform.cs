@@ -50,8 +50,13 @@ namespace UnityEngine
         private readonly Task request;
         private string body, failure;
 
+        // UNITY_WWW_REDIRECT=FROM=TO sends a URL that starts with FROM to TO instead.
         public WWW(string url)
         {
+            var redirect = Environment.GetEnvironmentVariable("UNITY_WWW_REDIRECT")?.Split('=', 2);
+            if (redirect?.Length == 2 && url.StartsWith(redirect[0])) {
+                url = redirect[1] + url.Substring(redirect[0].Length);
+            }
             request = Get(url);
         }
 
