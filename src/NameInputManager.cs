@@ -132,7 +132,7 @@ public class NameInputManager : MonoBehaviour {
 
         // 0 is sent when no id has been saved yet; the server may return an id in its reply.
         int uid = PlayerPrefs.GetInt("RANKUID", 0);
-        StartCoroutine(HttpUpdUserName("https://ranking.example/rankingNameUpdate.php?aid=51&os=1&uid=" + uid.ToString() + "&name=" + WWW.EscapeURL(nameStr) + "&unit=" + WWW.EscapeURL("匹")));
+        StartCoroutine(HttpUpdUserName("https://ranking.example/rankingNameUpdate.php?aid=51&os=1&uid=" + uid.ToString() + "&name=" + WWW.EscapeURL(nameStr) + "&unit=" + WWW.EscapeURL("匹"), nameStr));
     }
 
     public void tapBackBtn() {
@@ -147,7 +147,7 @@ public class NameInputManager : MonoBehaviour {
     }
 
     // ユーザーネームのHTTP処理
-    private IEnumerator HttpUpdUserName(string url) {
+    private IEnumerator HttpUpdUserName(string url, string nameStr) {
         var www = new WWW(url);
         // Waits up to 10 seconds; on timeout the watcher already shows the failure panel and the
         // checks below do not apply while isDone is false.
@@ -174,14 +174,6 @@ public class NameInputManager : MonoBehaviour {
                 noAddTapFlg = false;
 
                 // ヘッダーネームと保存されている名前を差し替える
-                var nameStr = string.Empty;
-                // Recomputed from the input field at reply time, so edits made during the request
-                // show up in the header.
-                if (nameIpt.text.Trim() == string.Empty) {
-                    nameStr = "ななしのねこ";
-                } else {
-                    nameStr = nameIpt.text.Trim();
-                }
                 headNameTxt.text = nameStr;
 
                 if (responses.Length > 1) {

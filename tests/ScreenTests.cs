@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -122,6 +123,11 @@ public class ScreenTests : IDisposable
         Assert.StartsWith("panels [] mask 0.00 ", host.Show());
         host.Send("SlideInFirst");
         Assert.StartsWith("panels [namePanel] ", host.Show());
+        // The header shows the name sent, not one typed while the request is pending.
+        host.Send("name=Tora");
+        ((NameInputManager)typeof(Host).GetField("screen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host)).tapAddBtn();
+        host.Send("name=Kuro");
+        Assert.Contains("header \"Tora\" ", host.Show());
     }
 
     [Fact]
